@@ -2823,7 +2823,7 @@ namespace FT.PaymentGateway
                         string strQry = "EXEC stp_GetPGBankBrokerCode '" + strMasterBankId.Replace("'", "''") + "'";
                         df = new GenericDBManipulation.DataFetcher(objUser.UserInfo.PGWDBConString);
 
-                        SqlDataReader dataReader = df.ExecuteReader(strQry, ref i, ref strOutErr);
+                        IDataReader dataReader = df.ExecuteReader(strQry, ref i, ref strOutErr);
                         if (i != 0)
                         {
                             FT.LogWriter.WriteLog("SendDataPG.aspx", "cmbMappedBank_selectedIndexChanged", strOutErr, "PG");

@@ -1,0 +1,2 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="FT.PaymentGateway.SendDataPG" %>
+<!-- #include file="SendDataPG.inc" -->

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="PageMenuMUC" %>
+<ul id="ulPageMenu" runat="server"></ul>
