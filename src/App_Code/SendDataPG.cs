@@ -3475,10 +3475,10 @@ namespace FT.PaymentGateway
                             if (!ValidateReleaseTransaction())
                                 return;
                         }
-                        else if ((rdLien.Checked && this.Session["Interface"] != null && this.Session["Interface"] == (object)"CNT"))
+                        else if ((rdLien.Checked && this.Session["Interface"] != null && Convert.ToString(this.Session["Interface"]) == "CNT"))
                         {
                             if (hdUrl.Value.Contains("&IsValidHold"))
-                                hdUrl.Value.Replace("&IsValidHold", "&IsValidHold=" + ValidateHoldTransacton());
+                                hdUrl.Value = hdUrl.Value.Replace("&IsValidHold", "&IsValidHold=" + ValidateHoldTransacton());
                             else
                                 hdUrl.Value += "&IsValidHold=" + ValidateHoldTransacton();
                         }
