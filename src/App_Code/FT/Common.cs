@@ -1,6 +1,5 @@
 #region Using Directives
 using System;
-using System.Data;
 using System.IO;
 using System.Web;
 using FT.GenericBL;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.Linq;
-using System.Text;
 using System.Web;
 using FT.GenericBL;
 using FT.PG.ATOM;
@@ -13,7 +12,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace FT.TradingBL
 {
-    [Serializable]
     public class UserInfo
     {
         public string OMConString { get; set; }
@@ -22,7 +20,6 @@ namespace FT.TradingBL
         public string RMSMsmqpath { get; set; }
     }
 
-    [Serializable]
     public class User
     {
         public string UserId { get; set; }
