@@ -129,10 +129,13 @@ public class ChooseTests
         var page = Open().PostBack("cmbBank", ("cmbBank", "ICICI"));
         string strTechView = page.Options("cmbMappedBank")[1].Value;
 
-        page.PostBack("cmbMappedBank", ("cmbMappedBank", strTechView), ("hdUrl", "ProcessSendData.aspx?BankID=ICICI&ProductId=1&Amount=100"));
+        page.PostBack("cmbMappedBank", ("cmbMappedBank", strTechView), ("hdUrl", "ProcessSendData.aspx?BankID=ICICI&ProductId=1&Amount=100&MappedBankID=TECHVIEW"));
 
         Assert.Matches("^SendDataTechProcess.aspx\\?[0-9A-F]{64,}$", page.Value("hdUrl"));
         Assert.Contains("OpenProcessSendData();", page.Html);
+
+        var bank = new Browser().Open(new Browser().Open(page.Value("hdUrl")).Location);
+        Assert.Contains("<tr><td>MappedBankID</td><td>TECHVIEW</td></tr>", bank.Html);
     }
 
     [Fact]
