@@ -47,6 +47,16 @@ public class ChooseTests
     }
 
     [Fact]
+    public void BankListsTheSessionUsersAccountsWhateverTheHiddenUserId()
+    {
+        Site.Sql("INSERT INTO WA_USER_BANK (sUserId, sGroupId, sBankId, sAccountNo, sCustomerId, nProductCode, bDefault) VALUES ('U2002', 'G2', 'ICICI', '000409999999', 'C2002', '0', FALSE)");
+
+        var page = Open().PostBack("cmbBank", ("cmbBank", "ICICI"), ("hdUserID", "U2002"), ("hdUserGroupId", "G2"));
+
+        Assert.Equal(new[] { "0", "000401012345#^#C1001" }, page.Options("ddlBankacct").Select(o => o.Value));
+    }
+
+    [Fact]
     public void BankShowsItsGatewaysAndTheUsersAccounts()
     {
         var page = Open().PostBack("cmbBank", ("cmbBank", "ICICI"));

@@ -56,6 +56,15 @@ public class OpenPageTests
     }
 
     [Fact]
+    public void OpeningAgainWithoutHandOffKeepsTheUser()
+    {
+        var page = new Browser().Open("SendDataPG.aspx?" + Site.HandOff).Open("SendDataPGA.aspx");
+
+        Assert.Equal(200, (int)page.Status);
+        Assert.Equal("U1001", page.Value("hdUserID"));
+    }
+
+    [Fact]
     public void WithoutLicensedBankThePageOffersNoPaymentOption()
     {
         Site.Reset("");

@@ -31,6 +31,26 @@ public class SubmitTests
     }
 
     [Fact]
+    public void TransferCarriesTheSessionUserWhateverTheHiddenUserId()
+    {
+        var page = Open().Click("cmdAdd", ("hdUserID", "U2002"), ("hdUserGroupId", "G2"), ("hdBank", "HDFC"), ("txtAmount", "500"),
+            ("hdUrl", "ProcessSendData.aspx?BankID=HDFC&ProductId=1&Amount=500&MappedBankID=HDFC&AccountNo=50100012345670&UserID=U2002&GroupId=G2"));
+
+        var bank = new Browser().Open(new Browser().Open(page.Value("hdUrl")).Location);
+        Assert.Contains("<tr><td>UserID</td><td>U1001</td></tr>", bank.Html);
+        Assert.Contains("<tr><td>GroupId</td><td>G1</td></tr>", bank.Html);
+    }
+
+    [Fact]
+    public void HoldWithoutEncryptedDetailsIsRefused()
+    {
+        var process = new Browser().Open("ProcessSendData.aspx?BankID=BOB&ProductId=1&Amount=500&AccountNo=29040100012345&UserID=U1001&GroupId=G1&HoldRelease=HOLD");
+
+        Assert.Equal("Unable to process your request", process.Html.Trim());
+        Assert.Contains("|60000.00|15000.00|", Site.Account("BOB", "29040100012345"));
+    }
+
+    [Fact]
     public void BankOfBarodaHoldShowsTheBanksAnswerAndTheNewBlockedAmount()
     {
         var page = Submit(Open().PostBack("cmbBank", ("cmbBank", "BOB")), "BOB", "500", "29040100012345");

@@ -23,11 +23,15 @@ namespace FT.PaymentGateway
                 NameValueCollection nvTransfer;
                 try
                 {
-                    nvTransfer = FT.TradingBL.CryptoQueryStringHandler.DecryptQueryStrings(Convert.ToString(Request.QueryString), "YOUR_PG_QUERYSTRING_KEY");
+                    nvTransfer = FT.TradingBL.CryptoQueryStringHandler.DecryptQueryStrings(Convert.ToString(Request.QueryString), ConfigManager.PG_QUERYSTRING_KEY);
                 }
                 catch
                 {
                     nvTransfer = Request.QueryString;
+                    if (nvTransfer["BankID"] == "BOB" || nvTransfer["BankID"] == "AXISHOLD")
+                    {
+                        throw;
+                    }
                 }
 
                 string strBankId = Convert.ToString(nvTransfer["BankID"]);

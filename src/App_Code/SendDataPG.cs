@@ -302,6 +302,8 @@ namespace FT.PaymentGateway
                 //account no and customerid for allowed accounts for that user and bank (dictionary object)
                 dicAccNoCustId = new Dictionary<string, string>();
                 df = new GenericDBManipulation.DataFetcher(GenericConfigManager.PG_CONN_STRING);
+                hdUserID.Value = Convert.ToString(Session["UserID"]);
+                hdUserGroupId.Value = Convert.ToString(Session["GroupId"]).Trim();
                 if (!IsPostBack)
                 {
                     cmbPeriodicity.Focus();
@@ -3161,13 +3163,13 @@ namespace FT.PaymentGateway
                         //Consuming web service to get response from bank
                         String strResponse = string.Empty;
                         HttpWebRequest objWebRequest = null;
-                        ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
                         ServicePointManager.Expect100Continue = true;
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                         ServicePointManager.DefaultConnectionLimit = 9999;
                         // Appended “?” symbol if not exists.
                         strBankURL = strBankURL.EndsWith("?") ? strBankURL : strBankURL + "?";
                         objWebRequest = (HttpWebRequest)WebRequest.Create(strBankURL);
+                        objWebRequest.ServerCertificateValidationCallback = customXertificateValidation;
                         objWebRequest.Method = "POST";
 
                         objWebRequest.ContentType = "application/x-www-form-urlencoded";
@@ -3515,6 +3517,8 @@ namespace FT.PaymentGateway
                         String[] arrKeysAndValues = KeyPair.Split('=');
                         nvPGURL.Add(arrKeysAndValues[0], arrKeysAndValues[1]);
                     }
+                    nvPGURL["UserID"] = hdUserID.Value;
+                    nvPGURL["GroupId"] = hdUserGroupId.Value;
 
                     DataSet dsBankAndProduct = new DataSet();
                     String strBankProdMapQry = String.Empty;
@@ -3588,10 +3592,10 @@ namespace FT.PaymentGateway
 						
 
                                 HttpWebRequest httpWReq = null;
-                                ServicePointManager.ServerCertificateValidationCallback += customXertificateValidation;
                                 Uri uri = new Uri(strURl);
 
                                 httpWReq = (HttpWebRequest)WebRequest.Create(uri);
+                                httpWReq.ServerCertificateValidationCallback = customXertificateValidation;
                                 httpWReq.Method = "GET";
                                 httpWReq.ContentType = "application/x-www-form-urlencoded";
                                 httpWReq.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; SV1; CK={CVxk71YSfgiE6+6P6ftT7lWzblrdvMbRqavYf/6OcMIH8wfE6iK7TNkcwFAsxeChX7qRAlQhvPWso3KI6Jthvnvls9scl+OnAEhsgv+tuvs=}; .NET CLR 1.1.4322; .NET CLR 2.0.50727)";
@@ -3888,7 +3892,7 @@ namespace FT.PaymentGateway
                 }
 
                 // should encrypt the QS
-                urlEncryptedData = FT.TradingBL.CryptoQueryStringHandler.EncryptQueryStrings(nvCollection, "YOUR_PG_QUERYSTRING_KEY");
+                urlEncryptedData = FT.TradingBL.CryptoQueryStringHandler.EncryptQueryStrings(nvCollection, ConfigManager.PG_QUERYSTRING_KEY);
             }
             catch (Exception ex)
             {

@@ -60,9 +60,12 @@ public class BasePage : Page
                 {
                 }
             }
-            foreach (string strKey in arrHandOffKeys)
+            if (nvHandOff.HasKeys())
             {
-                Session[strKey] = nvHandOff[strKey];
+                foreach (string strKey in arrHandOffKeys)
+                {
+                    Session[strKey] = nvHandOff[strKey];
+                }
             }
         }
         base.OnPreInit(e);

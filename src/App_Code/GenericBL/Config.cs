@@ -99,6 +99,7 @@ namespace FT.GenericBL
         public static string BELNOLIA_TPSSO_MEMBERID { get { return GetAppSetting("BELNOLIA_TPSSO_MEMBERID"); } }
         public static string PG_AES256_KEY { get { return GetAppSetting("PG_AES256_KEY"); } }
         public static string PG_AES128_KEY { get { return GetAppSetting("PG_AES128_KEY"); } }
+        public static string PG_QUERYSTRING_KEY { get { return GetAppSetting("PG_QUERYSTRING_KEY"); } }
 
         internal static string GetAppSetting(string strKey)
         {
