@@ -402,8 +402,6 @@ namespace FT.PaymentGateway
                     }
 
 
-                    hdUserID.Value = Convert.ToString(Session["UserID"]);
-                    hdUserGroupId.Value = Convert.ToString(Session["GroupId"]).Trim();
                     strGroupID = hdUserGroupId.Value.ToString();
                     sb.Append(" GroupId passed is: ").Append(strGroupID);
 
