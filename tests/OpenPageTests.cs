@@ -56,6 +56,18 @@ public class OpenPageTests
     }
 
     [Fact]
+    public void RefusedHandOffLeavesNoUserForThePageAlreadyOpen()
+    {
+        var page = new Browser().Open("SendDataPG.aspx?" + Site.HandOff);
+        string strForm = page.Html;
+
+        page.Open("SendDataPG.aspx?UserID=U2002&GroupId=G2&Product=NETNET&SessionID=WRONG&ManagerId=M1").Html = strForm;
+        page.PostBack("cmbBank", ("cmbBank", "ICICI"));
+
+        Assert.Equal("", page.Value("hdUserID"));
+    }
+
+    [Fact]
     public void OpeningAgainWithoutHandOffKeepsTheUser()
     {
         var page = new Browser().Open("SendDataPG.aspx?" + Site.HandOff).Open("SendDataPGA.aspx");

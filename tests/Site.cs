@@ -92,7 +92,7 @@ public class Browser
     public Uri Address { get; private set; }
     public HttpStatusCode Status { get; private set; }
     public string Location { get; private set; }
-    public string Html { get; private set; } = "";
+    public string Html { get; set; } = "";
 
     public Browser Open(string strPath)
     {

@@ -531,6 +531,7 @@ namespace FT.PaymentGateway
 
                     if (!bStatus)
                     {
+                        Session.Clear();
                         ErrorLog1(df, "SendDataPG.aspx", "Page Load", strErrMsg, "Error.aspx");
                         return;
                     }
