@@ -3168,7 +3168,7 @@ namespace FT.PaymentGateway
                         // Appended “?” symbol if not exists.
                         strBankURL = strBankURL.EndsWith("?") ? strBankURL : strBankURL + "?";
                         objWebRequest = (HttpWebRequest)WebRequest.Create(strBankURL);
-                        objWebRequest.ServerCertificateValidationCallback = customXertificateValidation;
+                        objWebRequest.ServerCertificateValidationCallback = customCertificateValidation;
                         objWebRequest.Method = "POST";
 
                         objWebRequest.ContentType = "application/x-www-form-urlencoded";
@@ -3594,7 +3594,7 @@ namespace FT.PaymentGateway
                                 Uri uri = new Uri(strURl);
 
                                 httpWReq = (HttpWebRequest)WebRequest.Create(uri);
-                                httpWReq.ServerCertificateValidationCallback = customXertificateValidation;
+                                httpWReq.ServerCertificateValidationCallback = customCertificateValidation;
                                 httpWReq.Method = "GET";
                                 httpWReq.ContentType = "application/x-www-form-urlencoded";
                                 httpWReq.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; SV1; CK={CVxk71YSfgiE6+6P6ftT7lWzblrdvMbRqavYf/6OcMIH8wfE6iK7TNkcwFAsxeChX7qRAlQhvPWso3KI6Jthvnvls9scl+OnAEhsgv+tuvs=}; .NET CLR 1.1.4322; .NET CLR 2.0.50727)";
@@ -3649,7 +3649,7 @@ namespace FT.PaymentGateway
             }
         }
 
-        private bool customXertificateValidation(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
+        private bool customCertificateValidation(object sender, X509Certificate cert, X509Chain chain, System.Net.Security.SslPolicyErrors error)
         {
             return error == System.Net.Security.SslPolicyErrors.None;
         }
