@@ -360,7 +360,7 @@ namespace FT.PaymentGateway
                     if (Session["UserID"] == null || Convert.ToString(Session["UserID"]) == String.Empty)
                     {
                         strErrMsg = "UserID passed in QueryString is invalid";
-                        ErrorLog1(df, "SendDataPG.aspx", "Page Load", strErrMsg, "Unauthorised.htm");
+                        LogErrorAndRedirect(df, "SendDataPG.aspx", "Page Load", strErrMsg, "Unauthorised.htm");
                         return;
                     }
 
@@ -532,7 +532,7 @@ namespace FT.PaymentGateway
                     if (!bStatus)
                     {
                         Session.Clear();
-                        ErrorLog1(df, "SendDataPG.aspx", "Page Load", strErrMsg, "Error.aspx");
+                        LogErrorAndRedirect(df, "SendDataPG.aspx", "Page Load", strErrMsg, "Error.aspx");
                         return;
                     }
 
@@ -955,8 +955,8 @@ namespace FT.PaymentGateway
                 int intRows = 0;
                 string strMsg = String.Empty;
                 DataSet ds = new DataSet();
-                String strSelectGateway1 = "Exec stp_PGGetMasterDebitCardGateway '" + strProductId.Replace("'", "''") + "'";
-                ds = df.ExecuteDataSet(strSelectGateway1, ref intRows, ref strMsg);
+                String strSelectGateway = "Exec stp_PGGetMasterDebitCardGateway '" + strProductId.Replace("'", "''") + "'";
+                ds = df.ExecuteDataSet(strSelectGateway, ref intRows, ref strMsg);
                 if (ds != null)
                 {
                     if (ds.Tables.Count > 0)
@@ -1521,12 +1521,12 @@ namespace FT.PaymentGateway
             }
             catch (System.Threading.ThreadAbortException ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbPeriodicity_SelectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbPeriodicity_SelectedIndexChanged", ex.Message, "Error.aspx");
                 return;
             }
             catch (Exception ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbPeriodicity_SelectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbPeriodicity_SelectedIndexChanged", ex.Message, "Error.aspx");
                 return;
             }
         }
@@ -1578,12 +1578,12 @@ namespace FT.PaymentGateway
             }
             catch(System.Threading.ThreadAbortException ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "ddlUPIGateway_SelectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "ddlUPIGateway_SelectedIndexChanged", ex.Message, "Error.aspx");
                 return;
             }
             catch(Exception ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "ddlUPIGateway_SelectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "ddlUPIGateway_SelectedIndexChanged", ex.Message, "Error.aspx");
                 return;
             }
 
@@ -1909,8 +1909,8 @@ namespace FT.PaymentGateway
 
                         for(int index=0; index <arrLicListToRemove.Length ; index ++)
                         {
-                            bool strCheck = PGbanks.Any(s => s.Contains(arrLicListToRemove[index]));
-                            if(strCheck)
+                            bool blnLicenseFound = PGbanks.Any(s => s.Contains(arrLicListToRemove[index]));
+                            if(blnLicenseFound)
                             {
                                 String strLicToRemove = "'" + arrLicListToRemove[index] + "'";
                                 PGbanks = PGbanks.Where(val => (val != strLicToRemove.Trim())).ToArray();
@@ -2874,12 +2874,12 @@ namespace FT.PaymentGateway
             }
             catch (System.Threading.ThreadAbortException exThread)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbBank_selectedIndexChanged", exThread.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbBank_selectedIndexChanged", exThread.Message, "Error.aspx");
                 return;
             }
             catch (Exception ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbBank_selectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbBank_selectedIndexChanged", ex.Message, "Error.aspx");
                 return;
             }
             txtAmount.Focus();
@@ -2910,12 +2910,12 @@ namespace FT.PaymentGateway
             }
             catch (System.Threading.ThreadAbortException exThread)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbGateway_selectedIndexChanged", exThread.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbGateway_selectedIndexChanged", exThread.Message, "Error.aspx");
                 return ;
             }
             catch (Exception ex)
             {
-                ErrorLog1(df, "SendDataPG.aspx", "cmbGateway_selectedIndexChanged", ex.Message, "Error.aspx");
+                LogErrorAndRedirect(df, "SendDataPG.aspx", "cmbGateway_selectedIndexChanged", ex.Message, "Error.aspx");
                 return ;
             }
 
@@ -3586,12 +3586,12 @@ namespace FT.PaymentGateway
                             arrTCPConnect = CheckBOBTCPConnection();
                             if (arrTCPConnect[0] == "true")
                             {
-                                string strURl = base.Request.Url.ToString().Substring(0, base.Request.Url.ToString().ToUpper().IndexOf("SENDDATA")) + hdUrl.Value;
-                                FT.LogWriter.WriteLog("SendDataPG.aspx", "000-00-000001 cmdAdd_ServerClick strURL",strURl, "PG");
+                                string strProcessURL = base.Request.Url.ToString().Substring(0, base.Request.Url.ToString().ToUpper().IndexOf("SENDDATA")) + hdUrl.Value;
+                                FT.LogWriter.WriteLog("SendDataPG.aspx", "000-00-000001 cmdAdd_ServerClick strURL",strProcessURL, "PG");
 						
 
                                 HttpWebRequest httpWReq = null;
-                                Uri uri = new Uri(strURl);
+                                Uri uri = new Uri(strProcessURL);
 
                                 httpWReq = (HttpWebRequest)WebRequest.Create(uri);
                                 httpWReq.ServerCertificateValidationCallback = customCertificateValidation;
@@ -3748,7 +3748,7 @@ namespace FT.PaymentGateway
                 ExternalFundTransferCtrlsHide();
             }
         }
-        private void ErrorLog1(GenericDBManipulation.DataFetcher df, string strPageName, string strMethodName, string strErrMsg, string strRedirectUrl)
+        private void LogErrorAndRedirect(GenericDBManipulation.DataFetcher df, string strPageName, string strMethodName, string strErrMsg, string strRedirectUrl)
         {
             FT.GenericBL.ErrorLog.WriteLog(strPageName, strMethodName, strErrMsg);
             if (df.IsConnected)
