@@ -827,7 +827,7 @@ namespace FT.PaymentGateway
 
                 if (dsBalAvail != null && dsBalAvail.Tables[0].Rows.Count > 0)
                 {
-                    DataRow[] dsRowBalAvail = (dsBalAvail.Tables[0].Select("nPeriodicity in (" + strperiodicity + ")"));
+                    DataRow[] dsRowBalAvail = dsBalAvail.Tables[0].Select("nPeriodicity in (" + strperiodicity + ")");
 
                     if (dsRowBalAvail.Length > 0)
                     {
@@ -905,7 +905,7 @@ namespace FT.PaymentGateway
                 {
                     dblTradingAvaliableFund = 0;
                 }
-                objGenericResponse.ResponseObject = (dblTradingAvaliableFund.ToString("0.00"));
+                objGenericResponse.ResponseObject = dblTradingAvaliableFund.ToString("0.00");
             }
             catch (Exception ex)
             {
@@ -1973,7 +1973,7 @@ namespace FT.PaymentGateway
                 }
 
 
-                if ((bIsNetBankingLicense && !bIsDebitCardShow && !blnIsUPIExists))
+                if (bIsNetBankingLicense && !bIsDebitCardShow && !blnIsUPIExists)
                 {
                     trPaymentOption.Visible = false;
                     trPaymentOptionLabel.Visible = true;
@@ -2196,9 +2196,7 @@ namespace FT.PaymentGateway
                                 this.Session["PG_DEFAULT_ACCNO"] = Convert.ToString(dtBank.Rows[0]["sAccountNo"]) + "#^#" + Convert.ToString(dtBank.Rows[0]["sCustomerId"]);
                                 cmbBank.SelectedValue = strBankId;
                                 hidDefaultBank.Value = strBankId;
-                                object obj = null;
-                                EventArgs eve = null;
-                                cmbBank_selectedIndexChanged(obj, eve);
+                                cmbBank_selectedIndexChanged(null, null);
                             }
                             else
                             {
@@ -2480,8 +2478,7 @@ namespace FT.PaymentGateway
                 // OM Connection String
                 Database database = DatabaseFactory.CreateDatabase(strOCConstring);
                 // Get Session ID
-                object retToken = database.ExecuteScalar("stp_GetSessionId", strUserId);
-                strToken = (string)retToken;
+                strToken = (string)database.ExecuteScalar("stp_GetSessionId", strUserId);
                 return strToken;
             }
             catch (Exception)
@@ -2927,8 +2924,7 @@ namespace FT.PaymentGateway
             try
             {
                 Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING);
-                object ret = db.ExecuteScalar("stp_GetUniqueID", 12);
-                strUnqiueNo = Convert.ToString(ret);
+                strUnqiueNo = Convert.ToString(db.ExecuteScalar("stp_GetUniqueID", 12));
             }
             catch (Exception ex)
             {
@@ -2967,7 +2963,7 @@ namespace FT.PaymentGateway
                 double dblAmtOdLimit = String.IsNullOrEmpty(strAmtOdLimit) ? 0d : Convert.ToDouble(strAmtOdLimit);
 
 
-                txtFundAvail.Value = Convert.ToDouble(dblBalAvail + dblAmtOdLimit).ToString("F2");
+                txtFundAvail.Value = (dblBalAvail + dblAmtOdLimit).ToString("F2");
                 trFundAvailable.Style.Add(HtmlTextWriterStyle.Display, String.Empty);
             }
             catch (Exception ex)
@@ -3179,7 +3175,6 @@ namespace FT.PaymentGateway
 
                         try
                         {
-                            System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
                             byte[] postData;
                             postData = Encoding.UTF8.GetBytes(strRequest);
                             objWebRequest.GetRequestStream().Write(postData, 0, postData.Length);
@@ -3449,8 +3444,7 @@ namespace FT.PaymentGateway
                 CurrentDate = (CurrentYear * 100 + CurrentMonth) * 100 + CurrentDay;
 
                 Database db = DatabaseFactory.CreateDatabase(GenericConfigManager.PG_CONN_STRING);
-                Object objTRS = db.ExecuteScalar("stp_PGGetTodaysUploadedReleaseAmount", strUserId, strGroupId.Trim(), strBankId, CurrentDate, CurrentDate);
-                dblTodaysReleasedAmount = Convert.ToDouble(objTRS);
+                dblTodaysReleasedAmount = Convert.ToDouble(db.ExecuteScalar("stp_PGGetTodaysUploadedReleaseAmount", strUserId, strGroupId.Trim(), strBankId, CurrentDate, CurrentDate));
             }
             catch (Exception ex)
             {
@@ -3476,7 +3470,7 @@ namespace FT.PaymentGateway
                             if (!ValidateReleaseTransaction())
                                 return;
                         }
-                        else if ((rdLien.Checked && this.Session["Interface"] != null && Convert.ToString(this.Session["Interface"]) == "CNT"))
+                        else if (rdLien.Checked && this.Session["Interface"] != null && Convert.ToString(this.Session["Interface"]) == "CNT")
                         {
                             if (hdUrl.Value.Contains("&IsValidHold"))
                                 hdUrl.Value = hdUrl.Value.Replace("&IsValidHold", "&IsValidHold=" + ValidateHoldTransacton());
@@ -3918,9 +3912,7 @@ namespace FT.PaymentGateway
                 }
                 else
                 {
-                    {
-                        strData = (string)HttpContext.Current.Cache[strCacheName];
-                    }
+                    strData = (string)HttpContext.Current.Cache[strCacheName];
                 }
             }
             catch { }
@@ -3946,9 +3938,7 @@ namespace FT.PaymentGateway
                 }
                 else
                 {
-                    {
-                        strData = (string)HttpContext.Current.Cache[strCacheName];
-                    }
+                    strData = (string)HttpContext.Current.Cache[strCacheName];
                 }
             }
             catch { }
