@@ -1,6 +1,6 @@
 namespace FT.PaymentGateway.Tests;
 
-// Jobs 8 to 10: the page asks the banks (the bank stand-in) for balances and UPI ids.
+// The page asks the banks (the bank stand-in) for balances and UPI ids.
 public class BankTests
 {
     public BankTests() => Site.Reset();

@@ -1,6 +1,6 @@
 namespace FT.PaymentGateway.Tests;
 
-// Jobs 2 to 7 and 12: the choices on the page, each a postback.
+// The choices on the page, each a postback.
 public class ChooseTests
 {
     public ChooseTests() => Site.Reset();

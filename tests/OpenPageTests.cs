@@ -1,6 +1,6 @@
 namespace FT.PaymentGateway.Tests;
 
-// Job 1: a trading user arrives with the hand-off query string.
+// A trading user arrives with the hand-off query string.
 public class OpenPageTests
 {
     // The hand-off query string of Site.HandOff, AES-256 (PG_AES256_KEY) and AES-128 (PG_AES128_KEY) encrypted.

@@ -1,6 +1,6 @@
 namespace FT.PaymentGateway.Tests;
 
-// Job 11: Submit hands the transfer to ProcessSendData.aspx.
+// Submit hands the transfer to ProcessSendData.aspx.
 public class SubmitTests
 {
     public SubmitTests() => Site.Reset();
