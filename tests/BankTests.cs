@@ -19,6 +19,12 @@ public class BankTests
         Assert.Equal("75,000.00", page.Text("ftwlAmtLedgerVal"));
         Assert.Equal("25,000.00", page.Text("ftwlAmtReleasableVal"));
         Assert.True(page.Shown("trAmtBlk"));
+
+        Site.Setting("PG_SEPERATOR_AMOUNT", "GLOBAL");
+        Site.Sql("UPDATE RMS_FUNDS_VIEW SET nAmount = 5000000 WHERE sHead = 'Available Balance'");
+        page = Open().PostBack("cmbBank", ("cmbBank", "BOB"));
+
+        Assert.Equal("4,480,000.00", page.Text("ftwlAmtReleasableVal"));
     }
 
     [Fact]

@@ -30,6 +30,15 @@ public class ChooseTests
         Assert.Equal(new[] { "Select UPI Gateway", "UPI through Paytm", "UPI through Razorpay" }, page.Options("ddlUPIGateway").Select(o => o.Text));
         Assert.True(page.Shown("trUPIGateway") && page.Shown("trUPIID"));
 
+        // The first UPI gateway load of each session gives its database connection back.
+        static long Connections() => Convert.ToInt64(Site.Sql("SELECT COUNT(*) FROM information_schema.PROCESSLIST WHERE USER = 'ftpg'"));
+        long lngConnections = Connections();
+        for (int i = 0; i < 3; i++)
+        {
+            Open().PostBack("rdUPI", ("PaymentOption", "rdUPI"));
+        }
+        Assert.True(Connections() <= lngConnections);
+
         page.PostBack("rdNetBanking", ("PaymentOption", "rdNetBanking"));
 
         Assert.True(page.Shown("trBank") && !page.Shown("trUPIGateway") && !page.Shown("trPGGateway"));

@@ -1603,6 +1603,7 @@ namespace FT.PaymentGateway
                     GenericDBManipulation.DataFetcher df = new GenericDBManipulation.DataFetcher(GenericConfigManager.PG_CONN_STRING);
                     string StrSelectUPIGateway = "EXEC stp_PGGetUPIGateway";
                     dsUPIGateway = df.ExecuteDataSet(StrSelectUPIGateway, ref intRows, ref strMsg);
+                    df.CloseConnection();
 
                     if(dsUPIGateway!=null && dsUPIGateway.Tables[0].Rows.Count>0)
                     {
@@ -2825,6 +2826,7 @@ namespace FT.PaymentGateway
                         if (i != 0)
                         {
                             FT.LogWriter.WriteLog("SendDataPG.aspx", "cmbMappedBank_selectedIndexChanged", strOutErr, "PG");
+                            df.CloseConnection();
                             return;
                         }
 
@@ -3177,7 +3179,10 @@ namespace FT.PaymentGateway
                         {
                             byte[] postData;
                             postData = Encoding.UTF8.GetBytes(strRequest);
-                            objWebRequest.GetRequestStream().Write(postData, 0, postData.Length);
+                            using (Stream objRequestStream = objWebRequest.GetRequestStream())
+                            {
+                                objRequestStream.Write(postData, 0, postData.Length);
+                            }
 
                             HttpWebResponse objWebResponse = (HttpWebResponse)objWebRequest.GetResponse();
                             if (objWebResponse.StatusCode == HttpStatusCode.OK)
@@ -3207,7 +3212,7 @@ namespace FT.PaymentGateway
                         string strResCode = arrBalAmount[0];
                         string strAccNo = string.Empty;
 
-                        if (strResCode == "000" && arrBalAmount.Length > 2)
+                        if (strResCode == "000" && arrBalAmount.Length > 3)
                         {
                             strAccNo = arrBalAmount[1];
                             dblAmtBlocked = String.IsNullOrEmpty(arrBalAmount[2]) ? 0d : Convert.ToDouble(arrBalAmount[2]);
@@ -3252,7 +3257,7 @@ namespace FT.PaymentGateway
                             ftwlAmtLedgerVal.Text = dblAmtLedgerBal.ToString(strFormatter);
                             ftwlAmtBlkVal.Text = dblAmtBlocked.ToString(strFormatter);
                             ftwlAvailBalVal.Text = dblAmtAvailableBal.ToString(strFormatter);
-                            ftwlAmtReleasableVal.Text = dblAmtReleasable.ToString(strFormatter, info);
+                            ftwlAmtReleasableVal.Text = dblAmtReleasable.ToString(strFormatter);
                         }
 
                         //To show balance enquiry result in tag
@@ -3604,6 +3609,7 @@ namespace FT.PaymentGateway
                                         break;
                                     szSource += System.Text.Encoding.ASCII.GetString(buffer);
                                 }
+                                httpResponse.Close();
                                 if (szSource != String.Empty)
                                 {
                                     FetchBalanceFromBank();
