@@ -59,7 +59,7 @@ public class SubmitTests
         Assert.Equal("15,500.00", page.Text("ftwlAmtBlkVal"));
         Assert.Contains("|59500.00|15500.00|", Site.Account("BOB", "29040100012345"));
 
-        // Each hold lets go of its request to the process page, so the holds after it still get through.
+        // Each hold closes its response from the process page, so the holds after it still get through.
         page = Submit(Submit(page, "BOB", "500", "29040100012345"), "BOB", "500", "29040100012345");
 
         Assert.Equal("Amount of Rs. 500.00 held", page.Text("lblBOBBankResponse"));
